@@ -28,7 +28,6 @@ namespace VelvoniaControlLoop
             output.ValueChanged += delegate { controller.CO = (double)output.Value; };
             auto.CheckedChanged += delegate { controller.Auto = auto.Checked; };
             Controls.AddRange(new Control[] { values, new Label { Text = "SP" }, setPoint, new Label { Text = "CO" }, output, auto });
-            UpdateValues();
         }
 
         /// <summary>

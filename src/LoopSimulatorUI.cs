@@ -79,6 +79,11 @@ namespace VelvoniaLoop
             };
 
             Bootstrap.SetDock(graph, DockStyle.Fill, 23, 24);
+            graph.GraphPane.XAxis.Type = AxisType.Date;
+            graph.GraphPane.XAxis.Title.Text = "Time";
+            graph.GraphPane.YAxis.Title.Text = "%";
+            graph.GraphPane.YAxis.Scale.Min = 0;
+            graph.GraphPane.YAxis.Scale.Max = 100;
             Controls.AddRange(new Control[] { graph, facePlate, toolStrip });
             Bootstrap.SetInterval(timer, 100, 25, 26);
             timer.Tick += delegate
@@ -155,19 +160,14 @@ namespace VelvoniaLoop
 
         private void Redraw()
         {
-            GraphPane pane = graph.GraphPane;
-            pane.XAxis.Type = AxisType.Date;
-            pane.XAxis.Title.Text = "Time";
-            pane.YAxis.Title.Text = "%";
-            pane.YAxis.Scale.Min = 0;
-            pane.YAxis.Scale.Max = 100;
+            Scale scale = graph.GraphPane.YAxis.Scale;
             if (trendProperties.ShowMinMaxOnly)
             {
-                pane.YAxis.Scale.MajorStep = 100;
+                scale.MajorStep = 100;
             }
             else
             {
-                pane.YAxis.Scale.MajorStepAuto = true;
+                scale.MajorStepAuto = true;
             }
             graph.AxisChange();
             graph.Invalidate();
