@@ -93,10 +93,7 @@ namespace VelvoniaControlLoop
             }
             lastError = error;
             lastChange = change;
-            if (FacePlate != null)
-            {
-                FacePlate.UpdateValues();
-            }
+            FacePlate?.UpdateValues();
         }
     }
 
