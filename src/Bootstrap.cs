@@ -26,7 +26,7 @@ namespace Startup
             // resolved when the forms first need them.
             VelvoniaLoop.LoopSimulatorUI.ႳႷ();
             VelvoniaLoop.LoopSimulatorUI.ႠႰ(486, 509);
-            AssemblyHelper.Ⴍ(false, 309, 371);
+            AssemblyHelper.SetCompatibleTextRendering(false, 309, 371);
             Application.Run(new VelvoniaSplashScreen.SplashScreen(VelvoniaLicense.ProductID.LoopSimulator));
             // This only runs after the splash screen's message loop ends, which happens when that
             // form closes.
@@ -48,11 +48,11 @@ namespace Startup
             }
 
             Assembly executingAssembly = VelvoniaLoop.LoopSimulatorUI.ႳႣ(10, 36);
-            string assemblyKey = PropertyAccessors.ConcatStrings(nameGuid, AssemblyHelper.ႤႷ(1652642813, 4), 701, 761);
+            string assemblyKey = PropertyAccessors.ConcatStrings(nameGuid, AssemblyHelper.GetString(1652642813, 4), 701, 761);
             AppDomain domain = PropertyAccessors.UiAccessors.GetCurrentDomain(732, 725);
             // The name table is kept in AppDomain data under nameGuid, so a null result means this
             // is the first call.
-            Dictionary<string, string> knownNames = (Dictionary<string, string>)AssemblyHelper.ႨႭ(domain, nameGuid, 6, 81);
+            Dictionary<string, string> knownNames = (Dictionary<string, string>)AssemblyHelper.GetData(domain, nameGuid, 6, 81);
             Assembly assembly;
 
             if (knownNames == null)
@@ -80,11 +80,11 @@ namespace Startup
                     int read;
                     while ((read = VelvoniaLoop.LoopSimulatorUI.ႭႰ(inflater, buffer, 0, buffer.Length, 735, 738)) > 0)
                     {
-                        AssemblyHelper.ႨႥ(output, buffer, 0, read, 76, 28);
+                        AssemblyHelper.Write(output, buffer, 0, read, 76, 28);
                     }
                 }
 
-                assembly = PropertyAccessors.LoadAssembly(AssemblyHelper.ႨႤ(output, 926, 980), null, GetEvidence(executingAssembly, 548, 611), 1020, 919);
+                assembly = PropertyAccessors.LoadAssembly(AssemblyHelper.ToArray(output, 926, 980), null, GetEvidence(executingAssembly, 548, 611), 1020, 919);
                 // The assembly is stored under nameGuid plus a suffix, which keeps it apart from
                 // the name table's slot.
                 VelvoniaLoop.LoopSimulatorUI.ႳႼ(domain, assemblyKey, assembly, 530, 549);
