@@ -24,8 +24,8 @@ namespace Startup
         {
             // These setup calls run before any form is created, so that embedded libraries can be
             // resolved when the forms first need them.
-            VelvoniaLoop.LoopSimulatorUI.ႳႷ();
-            VelvoniaLoop.LoopSimulatorUI.ႠႰ(486, 509);
+            VelvoniaLoop.LoopSimulatorUI.RegisterResolver();
+            VelvoniaLoop.LoopSimulatorUI.EnableVisualStyles(486, 509);
             AssemblyHelper.SetCompatibleTextRendering(false, 309, 371);
             Application.Run(new VelvoniaSplashScreen.SplashScreen(VelvoniaLicense.ProductID.LoopSimulator));
             // This only runs after the splash screen's message loop ends, which happens when that
@@ -47,7 +47,7 @@ namespace Startup
                 return null;
             }
 
-            Assembly executingAssembly = VelvoniaLoop.LoopSimulatorUI.ႳႣ(10, 36);
+            Assembly executingAssembly = VelvoniaLoop.LoopSimulatorUI.GetExecutingAssembly(10, 36);
             string assemblyKey = PropertyAccessors.ConcatStrings(nameGuid, AssemblyHelper.GetString(1652642813, 4), 701, 761);
             AppDomain domain = PropertyAccessors.UiAccessors.GetCurrentDomain(732, 725);
             // The name table is kept in AppDomain data under nameGuid, so a null result means this
@@ -60,7 +60,7 @@ namespace Startup
                 knownNames = new Dictionary<string, string>();
                 // The still-empty table is published before loading. A resolve triggered during
                 // the load then takes the else branch, finds no matching name and returns null.
-                VelvoniaLoop.LoopSimulatorUI.ႳႼ(domain, nameGuid, knownNames, 510, 456);
+                VelvoniaLoop.LoopSimulatorUI.SetData(domain, nameGuid, knownNames, 510, 456);
 
                 byte[] data = new byte[resourceLength];
                 PropertyAccessors.InitializeArrayData(data, resourceField, 179, 229);
@@ -78,7 +78,7 @@ namespace Startup
                 {
                     byte[] buffer = new byte[1024];
                     int read;
-                    while ((read = VelvoniaLoop.LoopSimulatorUI.ႭႰ(inflater, buffer, 0, buffer.Length, 735, 738)) > 0)
+                    while ((read = VelvoniaLoop.LoopSimulatorUI.Read(inflater, buffer, 0, buffer.Length, 735, 738)) > 0)
                     {
                         AssemblyHelper.Write(output, buffer, 0, read, 76, 28);
                     }
@@ -87,11 +87,11 @@ namespace Startup
                 assembly = PropertyAccessors.LoadAssembly(AssemblyHelper.ToArray(output, 926, 980), null, GetEvidence(executingAssembly, 548, 611), 1020, 919);
                 // The assembly is stored under nameGuid plus a suffix, which keeps it apart from
                 // the name table's slot.
-                VelvoniaLoop.LoopSimulatorUI.ႳႼ(domain, assemblyKey, assembly, 530, 549);
+                VelvoniaLoop.LoopSimulatorUI.SetData(domain, assemblyKey, assembly, 530, 549);
 
                 // Every name listed by the loaded assembly is recorded. Only those names are
                 // answered later, and a repeated name simply overwrites itself.
-                string[] referencedNames = VelvoniaLoop.LoopSimulatorUI.ႭႠ(assembly, 146, 139);
+                string[] referencedNames = VelvoniaLoop.LoopSimulatorUI.GetNames(assembly, 146, 139);
                 for (int index = 0; index < referencedNames.Length; index++)
                 {
                     string name = referencedNames[index];

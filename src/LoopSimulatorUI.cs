@@ -96,27 +96,27 @@ namespace VelvoniaLoop
             Reset();
         }
 
-        internal static void ႠႰ(int key1, int key2)
+        internal static void EnableVisualStyles(int key1, int key2)
         {
             Application.EnableVisualStyles();
         }
 
-        internal static Assembly ႳႣ(int key1, int key2)
+        internal static Assembly GetExecutingAssembly(int key1, int key2)
         {
             return Assembly.GetExecutingAssembly();
         }
 
-        internal static void ႳႼ(AppDomain domain, string name, object data, int key1, int key2)
+        internal static void SetData(AppDomain domain, string name, object data, int key1, int key2)
         {
             domain.SetData(name, data);
         }
 
-        internal static int ႭႰ(Stream stream, byte[] buffer, int offset, int count, int key1, int key2)
+        internal static int Read(Stream stream, byte[] buffer, int offset, int count, int key1, int key2)
         {
             return stream.Read(buffer, offset, count);
         }
 
-        internal static string[] ႭႠ(Assembly assembly, int key1, int key2)
+        internal static string[] GetNames(Assembly assembly, int key1, int key2)
         {
             return new string[] { assembly.FullName };
         }
@@ -124,7 +124,7 @@ namespace VelvoniaLoop
         /// <summary>
         /// Answers assembly-resolve requests with the packed library, if there is one.
         /// </summary>
-        internal static void ႳႷ()
+        internal static void RegisterResolver()
         {
             PropertyAccessors.UiAccessors.GetCurrentDomain(35, 36).AssemblyResolve += delegate(object sender, ResolveEventArgs args)
             {

@@ -47,7 +47,7 @@ public class StartupTests
         LoopSimulatorUI.LibraryLength = data.Length;
         LoopSimulatorUI.LibraryGuid = Guid.NewGuid().ToString();
         LoopSimulatorUI.LibraryOffset = 250;
-        LoopSimulatorUI.ႳႷ();
+        LoopSimulatorUI.RegisterResolver();
 
         Assert.Equal(library.FullName, Assembly.Load(library.FullName).FullName);
         Assert.Throws<FileNotFoundException>(() => Assembly.Load(name.Name + "Other"));
